@@ -54,8 +54,8 @@ public class EnemyShooter : MonoBehaviour {
     }
     
     public virtual void Destroyed() {
-        // Only the most recently cached shot receives ExplodeNow.
-        if(destroyedMessage && sendMessageShoot) cachedShoot.SendMessage( "ExplodeNow", SendMessageOptions.DontRequireReceiver );
+        // Only the most recently cached shot receives Explode.
+        if(destroyedMessage && sendMessageShoot) cachedShoot.SendMessage( "Explode", SendMessageOptions.DontRequireReceiver );
     }
     
     public virtual void Main() {
