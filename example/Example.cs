@@ -172,7 +172,7 @@ public static class Example {
 
     static EnemyBase Enemy( string name, Vector3 position, ParticleSystem explosion, Transform explosionSound ) {
         EnemyBase e = Solid( name, position, 3, Enemies ).AddComponent<EnemyBase>();
-        e.life = 2;
+        e.life = 1;
         e.score = 500;
         e.multi = 0.5f;
         e.explosion = explosion;

@@ -182,7 +182,7 @@ public class JobTests {
         Example.Run( "50 Horizontal=-1 Vertical=1" );
         Example.Run( "1 Fire" );
         Example.Run( "15" );
-        Assert.Equal( 0, enemy.life );
+        Assert.Equal( -1, enemy.life );
         Assert.True( enemy.gameObject.activeInHierarchy );
         Assert.Equal( 0, score.score );
         enemy.invincible = false;
@@ -258,7 +258,7 @@ public class JobTests {
         Example.Run( "101" );
         List<GameObject> missiles = Active( "Missile" );
         Assert.All( missiles, m => Assert.Equal( 5, Speed( m ), 2 ) );
-        Example.Run( "60" );
+        Example.Run( "60 Horizontal=1" );
         foreach ( GameObject m in missiles ) {
             Vector3 toPlayer = (player.transform.position - m.transform.position).normalized;
             Assert.True( Vector3.Distance( m.transform.forward, toPlayer ) < 0.01f );
