@@ -202,21 +202,18 @@ namespace UnityEngine {
         public Vector3 relativeForce;
     }
 
-    // Sound, animation, particles and drawing only keep their state here: nothing is played or drawn.
+    // Sound, animation, particles and drawing are not played or drawn here.
     public class ParticleSystem : Component {
-        public bool isPlaying;
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() {}
+        public void Stop() {}
     }
 
     public class AudioSource : Behaviour {
-        public bool isPlaying;
-        public void Play() { isPlaying = true; }
+        public void Play() {}
     }
 
     public class Animation : Behaviour {
-        public string clip;
-        public void Play( string animation ) { clip = animation; }
+        public void Play( string animation ) {}
     }
 
     public class Renderer : Behaviour {
