@@ -14,7 +14,7 @@ namespace UnityEngine {
         internal static List<Invoke> invokes = new List<Invoke>();
         internal static double now;
         internal static int frame;
-        static Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
+        static Dictionary<(Type, string, Type), MethodInfo> methods = new Dictionary<(Type, string, Type), MethodInfo>();
 
         internal class Invoke {
             internal MonoBehaviour owner;
@@ -115,7 +115,7 @@ namespace UnityEngine {
         // Calls the named method, with the argument where it takes one; an IEnumerator that it
         // returns runs as a coroutine. Errors are logged, as the engine does.
         internal static bool Call( MonoBehaviour b, string name, object arg ) {
-            var key = (b.GetType(), name, arg != null);
+            var key = (b.GetType(), name, arg?.GetType());
             if(!methods.TryGetValue( key, out MethodInfo m ))
                 methods[key] = m = b.GetType().GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic )
                     .Where( x => x.Name == name && (x.GetParameters().Length == 0 || (arg != null && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType( arg ))) )
@@ -135,9 +135,11 @@ namespace UnityEngine {
         internal static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         public static void IgnoreLayerCollision( int layer1, int layer2, bool ignore = true ) {
-            if(ignore) ignored.Add( (Math.Min( layer1, layer2 ), Math.Max( layer1, layer2 )) );
-            else ignored.Remove( (Math.Min( layer1, layer2 ), Math.Max( layer1, layer2 )) );
+            if(ignore) ignored.Add( Pair( layer1, layer2 ) );
+            else ignored.Remove( Pair( layer1, layer2 ) );
         }
+
+        static (int, int) Pair( int layer1, int layer2 ) { return (Math.Min( layer1, layer2 ), Math.Max( layer1, layer2 )); }
 
         // Moves the bodies, then tells the colliders that have begun to overlap.
         internal static void Step() {
@@ -154,8 +156,7 @@ namespace UnityEngine {
             for ( int i = 0; i < colliders.Count; i++ )
                 for ( int j = i + 1; j < colliders.Count; j++ ) {
                     Collider a = colliders[i], b = colliders[j];
-                    int la = a.gameObject.layer, lb = b.gameObject.layer;
-                    if(!ignored.Contains( (Math.Min( la, lb ), Math.Max( la, lb )) ) && Vector3.Distance( a.transform.position, b.transform.position ) < a.radius + b.radius) overlapping.Add( (a, b) );
+                    if(!ignored.Contains( Pair( a.gameObject.layer, b.gameObject.layer ) ) && Vector3.Distance( a.transform.position, b.transform.position ) < a.radius + b.radius) overlapping.Add( (a, b) );
                 }
             List<(Collider, Collider)> begun = overlapping.Where( p => !touching.Contains( p ) ).ToList();
             touching = overlapping;
