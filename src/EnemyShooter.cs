@@ -19,9 +19,9 @@ public class EnemyShooter : MonoBehaviour {
     
     // Use this for initialization
     public virtual void Start() {
-        // Firing begins after startfire seconds and repeats every firerate seconds, even when
-        // checkDistance is set.
-        InvokeRepeating( "Shot", startfire, firerate );
+        // Firing begins after startfire seconds and repeats every firerate seconds; with
+        // checkDistance set, Update starts it in range instead.
+        if(!checkDistance) InvokeRepeating( "Shot", startfire, firerate );
     }
     
     public virtual void Update() {
@@ -31,8 +31,7 @@ public class EnemyShooter : MonoBehaviour {
                 InvokeRepeating( "Shot", 0, firerate );
                 inSight = true;
             } else if(linkToEnemyScript.CheckDistance() > distance) {
-                // CancelInvoke stops every invoke on this component, including the one started in
-                // Start.
+                // CancelInvoke stops every invoke on this component.
                 CancelInvoke();
                 inSight = false;
             }

@@ -17,7 +17,7 @@ public class EnemyShooterHoming : MonoBehaviour {
     
     // Use this for initialization
     public virtual void Start() {
-        InvokeRepeating( "Shot", startfire, firerate );
+        if(!checkDistance) InvokeRepeating( "Shot", startfire, firerate );
     }
     
     public virtual void Update() {

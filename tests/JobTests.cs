@@ -221,6 +221,12 @@ public class JobTests {
         shooter.distance = 50;
         Example.Run( "100" );
         Assert.Single( Active( "EnemyShot" ) );
+        Start();
+        shooter = Get<EnemyShooter>( "EnemyShooter" );
+        shooter.checkDistance = true;
+        shooter.distance = 120;
+        Example.Run( "60" );
+        Assert.Single( Active( "EnemyShot" ) );
     }
 
     [Fact]
@@ -234,6 +240,12 @@ public class JobTests {
         Assert.Equal( 3, Active( "ShootParticle" ).Count );
         Example.Run( "200" );
         Assert.Equal( 6, Active( "Missile" ).Count );
+        Start( lives: 3 );
+        EnemyShooterHoming homing = Get<EnemyShooterHoming>( "EnemyHoming" );
+        homing.checkDistance = true;
+        homing.distance = 200;
+        Example.Run( "101" );
+        Assert.Equal( 3, Active( "Missile" ).Count );
     }
 
     [Fact]
