@@ -16,6 +16,12 @@ public class EnemyBase : MonoBehaviour {
     public ScoreController linktoScoreController;
     public float score;
     public float multi;
+    float startLife;
+    
+    // Awake runs once, before the first OnSpawned, so it keeps the life to spawn with.
+    public virtual void Awake() {
+        startLife = life;
+    }
     
     // Use this for initialization
     public virtual void Start() {
@@ -25,6 +31,12 @@ public class EnemyBase : MonoBehaviour {
         destroyed = false;
         thisTransform = transform;
         thisRigidbody = rigidbody;
+    }
+    
+    // A pooled enemy comes back from the pool whole, so it can die and pay again.
+    public virtual void OnSpawned() {
+        life = startLife;
+        destroyed = false;
     }
     
     public virtual float CheckDistance() {

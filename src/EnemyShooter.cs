@@ -53,8 +53,8 @@ public class EnemyShooter : MonoBehaviour {
     }
     
     public virtual void Destroyed() {
-        // Only the most recently cached shot receives Explode.
-        if(destroyedMessage && sendMessageShoot) cachedShoot.SendMessage( "Explode", SendMessageOptions.DontRequireReceiver );
+        // Only the most recently cached shot receives Explode, if one was fired.
+        if(destroyedMessage && sendMessageShoot && cachedShoot) cachedShoot.SendMessage( "Explode", SendMessageOptions.DontRequireReceiver );
     }
     
     public virtual void Main() {

@@ -191,6 +191,22 @@ public class JobTests {
         Example.Run( "15" );
         Assert.True( enemy && !enemy.gameObject.activeInHierarchy );
         Assert.Equal( 500, score.score );
+        // The despawned enemy, as a prefab: its pooled copy is killed before its first shot, then
+        // spawned again from the pool and killed again.
+        System.IO.TextWriter stderr = System.Console.Error;
+        System.IO.StringWriter errors = new System.IO.StringWriter();
+        System.Console.SetError( errors );
+        enemy.life = 1;
+        enemy.gameObject.GetComponent<EnemyShooter>().cachedShoot = null;
+        for ( int i = 0; i < 2; i++ ) {
+            Transform copy = PoolManager.Pools["Enemy"].Spawn( enemy.transform, enemy.transform.position, enemy.transform.rotation );
+            Example.Run( "1 Fire" );
+            Example.Run( "15" );
+            Assert.False( copy.gameObject.activeInHierarchy );
+        }
+        System.Console.SetError( stderr );
+        Assert.Equal( 500 + 500 * 1.5f + 500 * 2, score.score );
+        Assert.DoesNotContain( "Exception", errors.ToString() );
     }
 
     [Fact]
