@@ -193,7 +193,7 @@ public class Player : MonoBehaviour{
 			// every frame, even while controlEnabled is false.
 			direction = (UnityEngine.Vector3)lDiff;
 		}
-		if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXEditor || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsPlayer || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer){
+		if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXEditor || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsEditor || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsPlayer || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer){
 			if (controlEnabled){
 				direction.y = UnityEngine.Input.GetAxis("Vertical");
 				direction.x = UnityEngine.Input.GetAxis("Horizontal");

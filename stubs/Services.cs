@@ -36,7 +36,7 @@ namespace UnityEngine {
         public static Touch GetTouch( int index ) { return touches[index]; }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, IPhonePlayer, Android }
+    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsEditor, WindowsPlayer, IPhonePlayer, Android }
 
     public static class Application {
         public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
