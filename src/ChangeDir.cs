@@ -9,8 +9,4 @@ public class ChangeDir : MonoBehaviour {
     public virtual void OnTriggerEnter( Collider other ) {
         other.SendMessage( "ChangeDir" );
     }
-    
-    public virtual void Main() {
-    
-    }
 } // class ChangeDir

@@ -46,8 +46,4 @@ public class DestructableCube : MonoBehaviour {
             yield return null;
         }
     }
-    
-    public virtual void Main() {
-    
-    }
 } // class DestructableCube

@@ -89,8 +89,4 @@ public class EnemyBase : MonoBehaviour {
             yield return null;
         }
     }
-    
-    public virtual void Main() {
-    
-    }
 } // class EnemyBase

@@ -56,8 +56,4 @@ public class EnemyShooter : MonoBehaviour {
         // Only the most recently cached shot receives Explode, if one was fired.
         if(destroyedMessage && sendMessageShoot && cachedShoot) cachedShoot.SendMessage( "Explode", SendMessageOptions.DontRequireReceiver );
     }
-    
-    public virtual void Main() {
-    
-    }
 } // class EnemyShooter

@@ -52,8 +52,4 @@ public class EnemyShooterHoming : MonoBehaviour {
             PoolManager.Pools["Explosion"].Spawn( shootParticle, pos, dir );
         }
     }
-    
-    public virtual void Main() {
-    
-    }
 } // class EnemyShooterHoming

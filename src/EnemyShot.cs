@@ -52,8 +52,4 @@ public class EnemyShot : MonoBehaviour {
     public virtual void DeSpawn() {
         PoolManager.Pools["Enemy"].Despawn( transform );
     }
-    
-    public virtual void Main() {
-    
-    }
 } // class EnemyShot

@@ -150,8 +150,4 @@ public class Follower : MonoBehaviour {
         follow = false;
         PoolManager.Pools["Enemy"].Despawn( transform );
     }
-    
-    public virtual void Main() {
-    
-    }
 } // class Follower
