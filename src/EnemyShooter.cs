@@ -48,7 +48,7 @@ public class EnemyShooter : MonoBehaviour {
         Quaternion dir = linkToEnemyScript.thisTransform.rotation;
         if(audioShot) audio.Play();
         // Keeping the spawned shot lets Destroyed tell it to explode when this enemy dies.
-        if(cacheShoot) cachedShoot = (Transform)PoolManager.Pools["Enemy"].Spawn( enemymissileprefab, pos, dir );
+        if(cacheShoot) cachedShoot = PoolManager.Pools["Enemy"].Spawn( enemymissileprefab, pos, dir );
         else if(!cacheShoot) PoolManager.Pools["Enemy"].Spawn( enemymissileprefab, pos, dir );
     }
     

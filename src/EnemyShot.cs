@@ -23,7 +23,7 @@ public class EnemyShot : MonoBehaviour {
         StartCoroutine( KillMe() );
         thisRigidbody.velocity = transform.forward * speed;
         // Each shot spawns its own trail object and hands it this transform to follow.
-        sciaController = (Transform)PoolManager.Pools["Enemy"].Spawn( scia, thisTransform.position, thisTransform.rotation );
+        sciaController = PoolManager.Pools["Enemy"].Spawn( scia, thisTransform.position, thisTransform.rotation );
         linktoSciaProiettili = (SciaProiettili)sciaController.GetComponent( "SciaProiettili" );
         linktoSciaProiettili.ActivateTrail( thisTransform );
     }

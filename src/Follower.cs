@@ -99,7 +99,7 @@ public class Follower : MonoBehaviour {
         // The launch velocity is applied after the resets, so the missile first flies straight
         // along its spawn forward.
         thisRigidbody.velocity = transform.forward * initialVelocity;
-        sciaController = (Transform)PoolManager.Pools["Enemy"].Spawn( scia, thisTransform.position, thisTransform.rotation );
+        sciaController = PoolManager.Pools["Enemy"].Spawn( scia, thisTransform.position, thisTransform.rotation );
         linktoSciaProiettili = (SciaProiettili)sciaController.GetComponent( "SciaProiettili" );
         linktoSciaProiettili.ActivateTrail( thisTransform );
     }

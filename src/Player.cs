@@ -39,10 +39,10 @@ public class Player : MonoBehaviour{
 	/// Not read by this class; the stick zones come from leftStickBounds and rightStickBounds set
 	/// in Awake.
 	/// </summary>
-	public int leftTouchZoneWidth = (int)60;
-	public int leftTouchZoneHeight = (int)60;
-	public int rightTouchZoneWidth = (int)60;
-	public int rightTouchZoneHeight = (int)60;
+	public int leftTouchZoneWidth = 60;
+	public int leftTouchZoneHeight = 60;
+	public int rightTouchZoneWidth = 60;
+	public int rightTouchZoneHeight = 60;
 	private bool leftStickDown;
 	private bool rightStickDown;
 	public UnityEngine.Rect leftStickBounds;
@@ -97,10 +97,10 @@ public class Player : MonoBehaviour{
 
 		rDiff = new UnityEngine.Vector2(0, 0);
 		lDiff = new UnityEngine.Vector2(0, 0);
-		leftStickBounds = new UnityEngine.Rect (0, 0, (float)(Screen.width/2), (float)Screen.height );
+		leftStickBounds = new UnityEngine.Rect (0, 0, Screen.width/2, Screen.height );
 		// Width here is the full screen width, so the rect reaches past the right edge; only the x
 		// start matters for Contains on screen touches.
-		rightStickBounds = new UnityEngine.Rect ((float)(Screen.width/2), 0, (float)Screen.width, (float)Screen.height);
+		rightStickBounds = new UnityEngine.Rect (Screen.width/2, 0, Screen.width, Screen.height);
 		// 100x50 pixel box in the top-right corner, since touch coordinates start at the bottom
 		// left.
 		pauseButtonBounds = new UnityEngine.Rect(Screen.width - 100, Screen.height - 50, 100, 50);
@@ -191,7 +191,7 @@ public class Player : MonoBehaviour{
 			}
 			// Touch steering only changes direction; on touch platforms the stick vector is copied
 			// every frame, even while controlEnabled is false.
-			direction = (UnityEngine.Vector3)lDiff;
+			direction = lDiff;
 		}
 		if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXEditor || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsEditor || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsPlayer || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer){
 			if (controlEnabled){
@@ -271,7 +271,7 @@ public class Player : MonoBehaviour{
 		direction.y = 0;
 
 		linktoScoreController.ResetMultiplier();
-		PoolManager.Pools["Audio"].Spawn ( (UnityEngine.Transform)explosionSound, ((UnityEngine.Transform)ship).transform.position, UnityEngine.Quaternion.identity);
+		PoolManager.Pools["Audio"].Spawn ( explosionSound, ship.position, UnityEngine.Quaternion.identity);
 		// One-second pause while the ship is hidden and the explosion plays.
 		yield return new UnityEngine.WaitForSeconds (1);
 
