@@ -40,13 +40,11 @@ public class EnemyBase : MonoBehaviour {
     }
     
     public virtual float CheckDistance() {
-        float distance = Vector3.Distance( target.position, thisTransform.position );
-        return distance;
+        return Vector3.Distance( target.position, thisTransform.position );
     }
     
     public virtual Vector3 CheckDirection() {
-        Vector3 direction = target.position - thisTransform.position;
-        return direction;
+        return target.position - thisTransform.position;
     }
     
     public virtual void OnCollisionEnter( Collision collision ) {

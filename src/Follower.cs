@@ -61,7 +61,7 @@ public class Follower : MonoBehaviour {
     
     public virtual void Update() {
         // Turning every frame keeps the relative constant force pointed at the target.
-        if(follow) thisTransform.LookAt( new Vector3( target.position.x, target.position.y, target.position.z ) );
+        if(follow) thisTransform.LookAt( target.position );
     }
     
     public virtual void LateUpdate() {
@@ -118,7 +118,7 @@ public class Follower : MonoBehaviour {
             // Velocity is zeroed before LookAt so the new forward velocity replaces the old
             // heading instead of adding to it.
             thisRigidbody.velocity = new Vector3( 0, 0, 0 );
-            thisTransform.LookAt( new Vector3( target.position.x, target.position.y, target.position.z ) );
+            thisTransform.LookAt( target.position );
             thisRigidbody.velocity = transform.forward * initialVelocity;
         }
         if(aimFollow) follow = true;
